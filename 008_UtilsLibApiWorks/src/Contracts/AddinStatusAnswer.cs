@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using UtilsLib.Core.Helpers;
+
+namespace UtilsLib.ApiWorks.Contracts
+{
+    public class AddinStatusAnswer : Answer<AddinStatusAnswer>
+    {
+        /// <summary>
+        /// May be null after deserialization when the server leaves the list out.
+        /// </summary>
+        public List<AddinStatus> Addins;
+    }
+}

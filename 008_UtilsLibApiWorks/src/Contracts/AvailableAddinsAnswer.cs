@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using UtilsLib.ApiWorks.Contracts;
+using UtilsLib.Core.Helpers;
+
+namespace UtilsLib.ApiWorks.Contracts
+{
+    public class AvailableAddinsAnswer : Answer<AvailableAddinsAnswer>
+    {
+        /// <summary>
+        /// May be null after deserialization, so check it before iterating.
+        /// </summary>
+        public List<AddinInfo> Addins;
+        public int Balance;
+        public bool Testing;
+    }
+}

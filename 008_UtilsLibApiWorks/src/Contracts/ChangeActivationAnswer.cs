@@ -1,0 +1,13 @@
+using UtilsLib.Core;
+using UtilsLib.Core.Helpers;
+
+namespace UtilsLib.ApiWorks.Contracts
+{
+    /// <summary>
+    /// Only the inherited Answer fields report success or failure.
+    /// </summary>
+    public class ChangeActivationAnswer : Answer<ChangeActivationAnswer>
+    {
+
+    }
+}
