@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UtilsLib.Core.Helpers;
 
 namespace UtilsLib.ApiWorks.Contracts
 {

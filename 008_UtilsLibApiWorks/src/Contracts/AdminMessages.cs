@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Reflection;
 using System.Web;
@@ -65,7 +66,7 @@ namespace UtilsLib.ApiWorks.Contracts {
     /// </summary>
     public static class AdminMethodsConfig {
         public const string AdminApiPath = "/api/admin/addins";
-        public static Uri LicenseServerUrl = new Uri( "https://license.example" );
+        public static Uri LicenseServerUrl = new Uri( ConfigurationManager.AppSettings["LicenseServerUrl"] ?? "https://license.example" );
 
         /// <summary>
         /// The path starts with "/", so it replaces any path in LicenseServerUrl and keeps only its

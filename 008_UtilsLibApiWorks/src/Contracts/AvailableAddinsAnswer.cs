@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UtilsLib.ApiWorks.Contracts;
-using UtilsLib.Core.Helpers;
 
 namespace UtilsLib.ApiWorks.Contracts
 {

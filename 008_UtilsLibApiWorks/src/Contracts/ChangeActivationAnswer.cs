@@ -1,5 +1,4 @@
 using UtilsLib.Core;
-using UtilsLib.Core.Helpers;
 
 namespace UtilsLib.ApiWorks.Contracts
 {

@@ -1,5 +1,4 @@
 using System;
-using UtilsLib.Core.Helpers;
 
 namespace UtilsLib.ApiWorks.Contracts
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Reflection;
 using System.Web;
@@ -11,7 +12,7 @@ namespace UtilsLib.ApiWorks.Contracts {
     /// </summary>
     public static class LicenseMethodsConfiguration {
         public const string LicenseServerApiPath = "/api/service/v3";
-        public static Uri LicenseServerUrl = new Uri( "https://license.example" );
+        public static Uri LicenseServerUrl = new Uri( ConfigurationManager.AppSettings["LicenseServerUrl"] ?? "https://license.example" );
 
         public static MethodConfig ReleaseHardwareConfig = new MethodConfig(
             new Uri( LicenseServerUrl, "/api/service/v3/unbind_hardware" ),

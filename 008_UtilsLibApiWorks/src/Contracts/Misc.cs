@@ -1,6 +1,5 @@
 using System;
 
-using UtilsLib.Core.Helpers;
 
 namespace UtilsLib.ApiWorks.Contracts
 {

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 
 namespace UtilsLib.ApiWorks.Contracts
 {
@@ -29,7 +30,7 @@ namespace UtilsLib.ApiWorks.Contracts
         /// Static and writable, so reassigning it after startup leaves the configs below on the old
         /// host, because they are built only once.
         /// </summary>
-        public static Uri OAuthUrl = new Uri("https://auth.taldator.ru");
+        public static Uri OAuthUrl = new Uri(ConfigurationManager.AppSettings["OAuthUrl"] ?? "https://auth.taldator.ru");
         /// <summary>
         /// The Uri(base, relative) constructor replaces any path on OAuthUrl, because OAuthApiPath
         /// begins with a slash.

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using TaldaTor.Toolbox;
 using UtilsLib.Core;
 using UtilsLib.Core.Logging;
@@ -223,18 +224,24 @@ namespace UtilsLib.ApiWorks.ServerInterface
                     {
                         // ServerUnreachable is kept apart from ServerError so callers can tell "no
                         // connection" from "the server answered with an error".
-                        var generalAnswer = new TAnswer {OperationStatus = OperationStatusCode.ServerUnreachable};
+                        var generalAnswer = new TAnswer {OperationStatus = (int)StatusCode.NoConnection};
                         return generalAnswer;
                     }
 
                     //something like 404 web response status
-                    var errorAnswer = new TAnswer { OperationStatus = OperationStatusCode.ServerError };
+                    var errorAnswer = new TAnswer { OperationStatus = (int)StatusCode.ServerError };
                     return errorAnswer;
+
+                case SocketException socketException:
+                    // Mono's HttpClient reports a refused or failed connection this way, without a
+                    // WebException around it: no HTTP reply arrived at all.
+                    Logger.WriteLine("SocketException occured.\r\nException Message :" + socketException.Message);
+                    return new TAnswer { OperationStatus = (int)StatusCode.NoConnection };
             }
 
             // Anything not matched above is reported as a generic ServerError.
             Logger.WriteLine($"Error: {ex.Message} :: Server error");
-            var answer = new TAnswer { OperationStatus = OperationStatusCode.ServerError };
+            var answer = new TAnswer { OperationStatus = (int)StatusCode.ServerError };
 
             return answer;
         }

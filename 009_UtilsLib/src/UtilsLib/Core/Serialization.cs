@@ -1,7 +1,7 @@
 using System.Reflection;
 using System.Linq;
-using TaldaTor.Json;
-using TaldaTor.Json.Serialization;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 namespace UtilsLib.Core
 {
