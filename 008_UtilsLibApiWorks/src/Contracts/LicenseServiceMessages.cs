@@ -25,12 +25,13 @@ namespace UtilsLib.ApiWorks.Contracts {
             AuthorizationType.Bearer, AuthorizationType.None );
 
         /// <summary>
-        /// Trial and update are sent anonymously even when a token is present.
+        /// Sent with the token when there is one, so the server can tell a trial account from a
+        /// real one.
         /// </summary>
         public static MethodConfig TrialConfig = new MethodConfig(
             new Uri( LicenseServerUrl, "/api/service/v3/trial" ),
             HttpMethod.Get,
-            AuthorizationType.None );
+            AuthorizationType.Bearer, AuthorizationType.None );
 
         public static MethodConfig AddinStatusConfig = new MethodConfig(
             new Uri( LicenseServerUrl, "/api/service/v3/addin_status" ),
