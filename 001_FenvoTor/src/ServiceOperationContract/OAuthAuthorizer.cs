@@ -17,14 +17,14 @@ namespace FenvoTor.ServiceOperationContract
 			}
 			catch (ServiceValidateException)
 			{
-				return (AuthStatus.InvalidInputParam, null);
+				return (AuthStatus.InvalidData, null);
 			}
 
 			var getNewTokenResult = GetNewToken();
 			var authStatus = getNewTokenResult.Item1;
 			var token = getNewTokenResult.Item2;
 
-			if (authStatus != AuthStatus.AllRight)
+			if (authStatus != AuthStatus.Success)
 			{
 				return (authStatus, null);
 			}
@@ -32,7 +32,7 @@ namespace FenvoTor.ServiceOperationContract
 			var request = new DelegateRequest { Token = token };
 			var answer = Server.GetInstance().SenDelegateRequest(request);
 
-			if (answer.Status != AuthStatus.AllRight)
+			if (answer.Status != AuthStatus.Success)
 			{
 				return (answer.Status, null);
 			}
@@ -49,13 +49,13 @@ namespace FenvoTor.ServiceOperationContract
 
 			if (user == null)
 			{
-				return AuthStatus.UserNotfound;
+				return AuthStatus.NotAuthenticated;
 			}
 
 			var request = new AccountRequest();
 			var answer = Server.GetInstance().SendAccountRequest(request, user.GetCredentials());
 
-			if (answer.Status == AuthStatus.AllRight)
+			if (answer.Status == AuthStatus.Success)
 			{
 				user.DeletingTimer?.Dispose();
 				user.DeletingTimer = null;
@@ -76,13 +76,13 @@ namespace FenvoTor.ServiceOperationContract
 
 			if (user == null)
 			{
-				return (AuthStatus.UserNotfound, null);
+				return (AuthStatus.NotAuthenticated, null);
 			}
 
 			var request = new CloneTokenRequest { Token = user.GetCredentials().Token, Temporary = true };
 			var answer = Server.GetInstance().SendCloneTokenRequest(request);
 
-			if (answer.Status == AuthStatus.AllRight)
+			if (answer.Status == AuthStatus.Success)
 			{
 				return (answer.Status, answer.Data);
 			}
@@ -100,7 +100,7 @@ namespace FenvoTor.ServiceOperationContract
 			{
 				var tokenAnswer = Server.GetInstance().SendCreateTokenRequest(tokenRequest);
 
-				if (tokenAnswer.Status != AuthStatus.AllRight)
+				if (tokenAnswer.Status != AuthStatus.Success)
 				{
 					Logger.WriteLine($"Failed generate token. Response \"{tokenAnswer.Status.ToString()}\".");
 					return (tokenAnswer.Status, null);
@@ -114,7 +114,7 @@ namespace FenvoTor.ServiceOperationContract
 			catch (CryptographicException cryptoException)
 			{
 				Logger.WriteLine($"Unable to generate token. Cryptography exception. {cryptoException.Message}.");
-				return (AuthStatus.AllRight, null);
+				return (AuthStatus.Success, null);
 			}
 		}
 

@@ -17,7 +17,7 @@ namespace FenvoTor.ServiceOperationContract
 
 		}
 
-		public ServiceAnswer(T data, List<UtilsLib.ApiWorks.Contracts.ServerMessage> messages = null, UtilsLib.ApiWorks.Contracts.StatusCode legacyCode = UtilsLib.ApiWorks.Contracts.StatusCode.Good)
+		public ServiceAnswer(T data, List<UtilsLib.ApiWorks.Contracts.ServerMessage> messages = null, UtilsLib.ApiWorks.Contracts.StatusCode legacyCode = UtilsLib.ApiWorks.Contracts.StatusCode.Success)
 		{
 			Data = data;
             Messages = messages ?? new List<UtilsLib.ApiWorks.Contracts.ServerMessage>();

@@ -9,7 +9,7 @@ namespace FenvoTor.ServiceOperationContract
 		{
             if (string.IsNullOrWhiteSpace(password))
 			{
-				throw new ServiceValidateException(StatusCode.InvalidParam) { From = from, NameOfParam = nameOfParam };
+				throw new ServiceValidateException(StatusCode.WrongInput) { From = from, NameOfParam = nameOfParam };
 			}
 		}
 
@@ -17,7 +17,7 @@ namespace FenvoTor.ServiceOperationContract
 		{
             if (string.IsNullOrWhiteSpace(login))
 			{
-				throw new ServiceValidateException(StatusCode.InvalidParam) { From = from, NameOfParam = nameOfParam };
+				throw new ServiceValidateException(StatusCode.WrongInput) { From = from, NameOfParam = nameOfParam };
 			}
 		}
 
@@ -25,7 +25,7 @@ namespace FenvoTor.ServiceOperationContract
 		{
             if (string.IsNullOrWhiteSpace(windowsUserName))
 			{
-				throw new ServiceValidateException(StatusCode.InvalidParam) { From = from, NameOfParam = nameOfParam };
+				throw new ServiceValidateException(StatusCode.WrongInput) { From = from, NameOfParam = nameOfParam };
 			}
 		}
 
@@ -33,15 +33,15 @@ namespace FenvoTor.ServiceOperationContract
 		{
             if (string.IsNullOrWhiteSpace(ordinaryString))
 			{
-				throw new ServiceValidateException(StatusCode.InvalidParam) { From = from, NameOfParam = nameOfParam };
+				throw new ServiceValidateException(StatusCode.WrongInput) { From = from, NameOfParam = nameOfParam };
 			}
 		}
 
 		public static void ValidateAddinGuid(string addinGuid, string nameOfParam = null, [CallerMemberName] string from = null)
 		{
-			if (string.IsNullOrWhiteSpace(addinGuid) && !System.Guid.TryParse(addinGuid, out _))
+			if (string.IsNullOrWhiteSpace(addinGuid) || !System.Guid.TryParse(addinGuid, out _))
 			{
-				throw new ServiceValidateException(StatusCode.InvalidParam) { From = from, NameOfParam = nameOfParam };
+				throw new ServiceValidateException(StatusCode.WrongInput) { From = from, NameOfParam = nameOfParam };
 			}
 		}
 	}

@@ -1,4 +1,4 @@
-using TaldaTor.Json;
+using Newtonsoft.Json;
 using System;
 
 namespace FenvoTor.UserStorage

@@ -1,4 +1,4 @@
-using TaldaTor.Json;
+using Newtonsoft.Json;
 using FenvoTor.Properties;
 using FenvoTor.ServiceOperationContract.Licensing;
 using System;
@@ -202,7 +202,7 @@ namespace FenvoTor.UserStorage
 
         private byte[] EncryptStorage(List<User> storage)
         {
-            string storageJson = Serialization.Serialize(storage, Serialization.SerializationTargets.String);
+            string storageJson = Serialization.Serialize(storage, Serialization.SerializationTargets.Default);
             return cryptoWrapper.Encrypt(storageJson, Encoding.UTF8);
         }
 

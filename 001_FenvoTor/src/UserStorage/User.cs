@@ -1,4 +1,4 @@
-using TaldaTor.Json;
+using Newtonsoft.Json;
 using FenvoTor.ServiceOperationContract.Licensing;
 using System;
 using System.Collections.Generic;
@@ -52,7 +52,7 @@ namespace FenvoTor.UserStorage
 						var request = new ReCreateTokenRequest { Token = authenticationToken };
 						var answer = Server.GetInstance().SendReCreateTokenRequest(request);
 
-						if (answer.Status == AuthStatus.AllRight)
+						if (answer.Status == AuthStatus.Success)
 						{
 							AuthenticationToken = answer.Data;
 						}

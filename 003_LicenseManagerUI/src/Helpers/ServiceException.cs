@@ -13,9 +13,9 @@ namespace LicenseManagerUI.Helpers
         private readonly Dictionary<StatusCode, LocalizationStringId> errorDictionary = new Dictionary<StatusCode, LocalizationStringId>
         {
             { StatusCode.ServerError, LocalizationStringId.ServerErrorErrorMessage },
-            { StatusCode.NoAccess, LocalizationStringId.NotAllowedErrorMessage },
-            { StatusCode.NoAuthentication, LocalizationStringId.UnauthorizedErrorMessage },
-            { StatusCode.NotConnected, LocalizationStringId.NoConnectionErrorMessage },
+            { StatusCode.NotAllowed, LocalizationStringId.NotAllowedErrorMessage },
+            { StatusCode.Unauthorized, LocalizationStringId.UnauthorizedErrorMessage },
+            { StatusCode.NoConnection, LocalizationStringId.NoConnectionErrorMessage },
         };
 
         public ServiceException(StatusCode statusCode)

@@ -28,7 +28,7 @@ namespace LicenseManagerUI.ViewModels
 			this.BindProperties(application, "Messages", nameof(this.ErrorMessage),
 				it => ((IEnumerable<ServerMessage>)it)?.FirstOrDefault((message) => message?.Type == WarningLevel.Error));
 			this.BindProperties(application, "Messages", nameof(this.WarningMessage),
-				it => ((IEnumerable<ServerMessage>)it)?.FirstOrDefault((message) => message?.Type == WarningLevel.Warn));
+				it => ((IEnumerable<ServerMessage>)it)?.FirstOrDefault((message) => message?.Type == WarningLevel.Warning));
 			this.BindProperties(application, "Messages", nameof(this.InfoMessage),
 				it => ((IEnumerable<ServerMessage>)it)?.FirstOrDefault((message) => message?.Type == WarningLevel.Info));
 

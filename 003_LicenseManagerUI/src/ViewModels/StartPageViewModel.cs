@@ -15,7 +15,7 @@ namespace LicenseManagerUI.ViewModels
 
 			// Every mode except DemoUser counts as full mode.
 			this.BindProperties(application, nameof(application.UiMode), nameof(this.IsFullMode),
-				it => !((UiMode)it == UiMode.DemoUser));
+				it => !((UiMode)it == UiMode.AuthoriseOnly));
 
 			// Updates count as available only when the link is neither null nor empty.
 			this.BindProperties(application, nameof(application.LinkToUpdate), nameof(this.IsUpdatesAvailable),

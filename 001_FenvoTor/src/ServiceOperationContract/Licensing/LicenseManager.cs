@@ -36,7 +36,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
         // <see cref="currentLegacyCode"/> кэшируется состояние при таком прерывании. При успешном выполнении,
         // помещается <c>null</c>, при прерывании, помещается актуальное значение.
         private List<ServerMessage> currentMessages = null;
-        private StatusCode currentLegacyCode = StatusCode.Ok;
+        private StatusCode currentLegacyCode = StatusCode.Success;
         #endregion
 
         public ServiceAnswer<int> RequestTrial(string windowsUserName)
@@ -73,7 +73,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
                  MessageFilter.FilterMessagesFor<TrialAnswer>(LicenseApi.SendTrialRequest(trialRequest, localUser.GetCredentials()), localUser),
                  localUser);
 
-            if (raw.IsStatus(StatusCode.Ok))
+            if (raw.IsStatus(StatusCode.Success))
             {
                 localUser.PublicUserInfo = new UserInfo();
 
@@ -129,7 +129,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
 
                 // The cached info is updated only when all three requests succeed. Otherwise the
                 // stale PublicUserInfo is returned alongside the first failing status.
-                if (trialRaw.IsStatus(StatusCode.Ok) && availableRaw.IsStatus(StatusCode.Ok) && statusRaw.IsStatus(StatusCode.Ok))
+                if (trialRaw.IsStatus(StatusCode.Success) && availableRaw.IsStatus(StatusCode.Success) && statusRaw.IsStatus(StatusCode.Success))
                 {
                     UserInfo info = localUser.PublicUserInfo;
 
@@ -152,7 +152,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
                         var accRaw = UtilsLib.ApiWorks.ServerInterface.Server
                             .GetInstance().SendAccountRequest(accRequest, localUser.GetCredentials());
 
-                        if (accRaw.Status == AuthStatus.Ok)
+                        if (accRaw.Status == AuthStatus.Success)
                         {
                             info.DisplayName = accRaw.Data.DisplayName;
                             info.Email = accRaw.Data.Email;
@@ -174,9 +174,9 @@ namespace FenvoTor.ServiceOperationContract.Licensing
 
                 // The first failing request wins, in the order trial, available add-ins, then
                 // status.
-                StatusCode messageCode = !trialRaw.IsStatus(StatusCode.Ok) ? trialRaw.OperationStatus.ToStatusCode() :
-                     (!availableRaw.IsStatus(StatusCode.Ok) ? availableRaw.OperationStatus.ToStatusCode() :
-                     (!statusRaw.IsStatus(StatusCode.Ok) ? statusRaw.OperationStatus.ToStatusCode() : StatusCode.Ok));
+                StatusCode messageCode = !trialRaw.IsStatus(StatusCode.Success) ? trialRaw.OperationStatus.ToStatusCode() :
+                     (!availableRaw.IsStatus(StatusCode.Success) ? availableRaw.OperationStatus.ToStatusCode() :
+                     (!statusRaw.IsStatus(StatusCode.Success) ? statusRaw.OperationStatus.ToStatusCode() : StatusCode.Success));
 
                 // Union drops duplicate messages, using whatever equality ServerMessage defines.
                 List<ServerMessage> messages = Enumerable
@@ -187,7 +187,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
             }
             else
             {
-                return new ServiceAnswer<UserInfo>(null, null, StatusCode.ServiceAuthorisationLost);
+                return new ServiceAnswer<UserInfo>(null, null, StatusCode.Unauthorized);
             }
         }
 
@@ -202,7 +202,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
             }
 
             User localUser = UserStorage.FindUser(windowsUserName);
-            if (localUser == null) return new ServiceAnswer<bool>(false, null, StatusCode.ServiceAuthorisationLost);
+            if (localUser == null) return new ServiceAnswer<bool>(false, null, StatusCode.Unauthorized);
 
             // Если учётная запись "обычна", то есть не триал, то выполнить запрос к серверу.
             if (!localUser.PublicUserInfo.IsTrial)
@@ -225,14 +225,14 @@ namespace FenvoTor.ServiceOperationContract.Licensing
                     UserStorage.DeleteUser(windowsUserName);    // Освобождаем локально
                 }
 
-                return new ServiceAnswer<bool>(raw.IsStatus(StatusCode.Ok), raw.Messages, raw.OperationStatus.ToStatusCode());
+                return new ServiceAnswer<bool>(raw.IsStatus(StatusCode.Success), raw.Messages, raw.OperationStatus.ToStatusCode());
             }
 
             // Если учётная запись имела статус trial, то перенести её на сервере не получится, 
             // поэтому просто удалить. Закрытие приложения должно сработать как релиз лицензии,
             // но без запроса к серверу.
             UserStorage.DeleteUser(windowsUserName);
-            return new ServiceAnswer<bool>(true, null, StatusCode.Ok);
+            return new ServiceAnswer<bool>(true, null, StatusCode.Success);
         }
 
         public string GetExecutingPath()
@@ -244,7 +244,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
         {
             try {
                 Validation.ValidateOrdinaryString(addinDbId, nameof(addinDbId));
-                Validation.ValidateWindowsUserName(windowsUserName, nameMessage: nameof(windowsUserName));
+                Validation.ValidateWindowsUserName(windowsUserName, nameOfParam: nameof(windowsUserName));
             } catch (ServiceValidateException ex) {
                 Logger.WriteLine($"Buying addin failed because one of parameters wasn't valid.");
 
@@ -252,12 +252,12 @@ namespace FenvoTor.ServiceOperationContract.Licensing
             }
 
             User localUser = UserStorage.FindUser(windowsUserName);
-            if (localUser == null) return new ServiceAnswer<bool>(false, null, StatusCode.ServiceAuthorisationLost);
+            if (localUser == null) return new ServiceAnswer<bool>(false, null, StatusCode.Unauthorized);
 
             ChangeActivationRequest request = new ChangeActivationRequest()
             {
                 Id = addinDbId,
-                Action = ActivationAction.Buy,
+                Action = ActivationAction.Purchase,
                 UserName = windowsUserName
             };
 
@@ -265,14 +265,14 @@ namespace FenvoTor.ServiceOperationContract.Licensing
                 MessageFilter.FilterMessagesFor<ChangeActivationAnswer>(LicenseApi.SendChangeActivationRequest(request, localUser.GetCredentials()), localUser),
                 localUser);
 
-            return new ServiceAnswer<bool>(raw.IsStatus(StatusCode.Ok), raw.Messages, raw.OperationStatus.ToStatusCode());
+            return new ServiceAnswer<bool>(raw.IsStatus(StatusCode.Success), raw.Messages, raw.OperationStatus.ToStatusCode());
         }
 
         public ServiceAnswer<bool> ReturnAddin(string addinDbId, string windowsUserName)
         {
             try {
                 Validation.ValidateOrdinaryString(addinDbId, nameof(addinDbId));
-                Validation.ValidateWindowsUserName(windowsUserName, nameMessage: nameof(windowsUserName));
+                Validation.ValidateWindowsUserName(windowsUserName, nameOfParam: nameof(windowsUserName));
             } catch (ServiceValidateException ex) {
                 Logger.WriteLine($"Reverting addin failed because one of parameters wasn't valid.");
 
@@ -280,12 +280,12 @@ namespace FenvoTor.ServiceOperationContract.Licensing
             }
 
             User localUser = UserStorage.FindUser(windowsUserName);
-            if (localUser == null) return new ServiceAnswer<bool>(false, null, StatusCode.ServiceAuthorisationLost);
+            if (localUser == null) return new ServiceAnswer<bool>(false, null, StatusCode.Unauthorized);
 
             ChangeActivationRequest request = new ChangeActivationRequest()
             {
                 Id = addinDbId,
-                Action = ActivationAction.Revert,
+                Action = ActivationAction.Refund,
                 UserName = windowsUserName
             };
 
@@ -293,21 +293,21 @@ namespace FenvoTor.ServiceOperationContract.Licensing
                 MessageFilter.FilterMessagesFor<ChangeActivationAnswer>(LicenseApi.SendChangeActivationRequest(request, localUser.GetCredentials()), localUser),
                 localUser);
 
-            if (raw.IsStatus(StatusCode.Ok))
+            if (raw.IsStatus(StatusCode.Success))
             {
                 // Only a successful return clears the per-add-in cache, so the next licence
                 // request goes to the server.
                 localUser.ClearCacheForAddin(addinDbId); // Удаляем кэш, чтобы получить актуальные данные
             }
 
-            return new ServiceAnswer<bool>(raw.IsStatus(StatusCode.Ok), raw.Messages, raw.OperationStatus.ToStatusCode());
+            return new ServiceAnswer<bool>(raw.IsStatus(StatusCode.Success), raw.Messages, raw.OperationStatus.ToStatusCode());
         }
 
         public ServiceAnswer<bool> StartDemoPeriod(string addinDbId, string windowsUserName)
         {
             try {
                 Validation.ValidateOrdinaryString(addinDbId, nameof(addinDbId));
-                Validation.ValidateWindowsUserName(windowsUserName, nameMessage: nameof(windowsUserName));
+                Validation.ValidateWindowsUserName(windowsUserName, nameOfParam: nameof(windowsUserName));
             } catch (ServiceValidateException ex) {
                 Logger.WriteLine($"Starting demo failed because one of parameters wasn't valid.");
 
@@ -315,12 +315,12 @@ namespace FenvoTor.ServiceOperationContract.Licensing
             }
 
             User localUser = UserStorage.FindUser(windowsUserName);
-            if (localUser == null) return new ServiceAnswer<bool>(false, null, StatusCode.ServiceAuthorisationLost);
+            if (localUser == null) return new ServiceAnswer<bool>(false, null, StatusCode.Unauthorized);
 
             ChangeActivationRequest request = new ChangeActivationRequest()
             {
                 Id = addinDbId,
-                Action = ActivationAction.Demo,
+                Action = ActivationAction.StartDemo,
                 UserName = windowsUserName
             };
 
@@ -328,7 +328,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
                 MessageFilter.FilterMessagesFor<ChangeActivationAnswer>(LicenseApi.SendChangeActivationRequest(request, localUser.GetCredentials()), localUser),
                 localUser);
 
-            return new ServiceAnswer<bool>(raw.IsStatus(StatusCode.Ok), raw.Messages, raw.OperationStatus.ToStatusCode());
+            return new ServiceAnswer<bool>(raw.IsStatus(StatusCode.Success), raw.Messages, raw.OperationStatus.ToStatusCode());
         }
 
         public ServiceAnswer<string> CheckUpdates()
@@ -344,7 +344,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
             // Если результат успешный и версия отличается, то вернуть Url на обновление.
             bool isFoundNewVersion = remoteVersion.CompareTo(localVersion) < 0;
             return new ServiceAnswer<string>(
-                raw.IsStatus(StatusCode.Ok) && isFoundNewVersion ? raw.Url : string.Empty,
+                raw.IsStatus(StatusCode.Success) && isFoundNewVersion ? raw.Url : string.Empty,
                 raw.Messages,
                 raw.OperationStatus.ToStatusCode());
         }
@@ -394,7 +394,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
             try {
                 Validation.ValidateAddinGuid(manifestCode, nameof(manifestCode));
                 Validation.ValidateOrdinaryString(version, nameof(version));
-                Validation.ValidateWindowsUserName(windowsUserName, nameMessage: nameof(windowsUserName));
+                Validation.ValidateWindowsUserName(windowsUserName, nameOfParam: nameof(windowsUserName));
             } catch (ServiceValidateException ex) {
                 Logger.WriteLine($"GetProperty request failed because one of parameters was null or whitespace.");
 
@@ -441,7 +441,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
                     // again.
                     if ((DateTime.Now - dt) < TimeSpan.FromMilliseconds(ttlMilliseconds))
                     {
-                        return new ServiceAnswer<string>(value, null, StatusCode.Ok);
+                        return new ServiceAnswer<string>(value, null, StatusCode.Success);
                     }
                 }
 
@@ -481,7 +481,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
 
             // An unknown user gets an empty value with Ok rather than ServiceAuthorisationLost,
             // unlike the other operations.
-            return new ServiceAnswer<string>(string.Empty, null, StatusCode.Ok);
+            return new ServiceAnswer<string>(string.Empty, null, StatusCode.Success);
         }
 
         /// <summary>
@@ -504,7 +504,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
                 Validation.ValidateAddinGuid(addinGuid, nameof(addinGuid));
                 Validation.ValidateOrdinaryString(addinVersion, nameof(addinVersion));
                 Validation.ValidateOrdinaryString(pathToAddin, nameof(pathToAddin));
-                Validation.ValidateWindowsUserName(windowsUserName, nameMessage: nameof(windowsUserName));
+                Validation.ValidateWindowsUserName(windowsUserName, nameOfParam: nameof(windowsUserName));
             } catch (ServiceValidateException ex) {
                 Logger.WriteLine($"License request failed because one of parameters was null or whitespace.");
 
@@ -525,7 +525,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
             }
             else
             {
-                return new ServiceAnswer<string>(string.Empty, null, StatusCode.ServiceAuthorisationLost);
+                return new ServiceAnswer<string>(string.Empty, null, StatusCode.Unauthorized);
             }
         }
 
@@ -541,7 +541,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
                 // next GetLicense call when the cache answers without calling the loader.
                 license = currentUser.LicenseCache.GetData(info, GetLicenseFromServer);
 
-                return new ServiceAnswer<string>(license, null, StatusCode.Ok)
+                return new ServiceAnswer<string>(license, null, StatusCode.Success)
                 {
                     LegacyCode = currentLegacyCode,
                     Messages = currentMessages
@@ -561,7 +561,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
 
                 // The outer status is always Ok, even on a miss. A client is expected to look at
                 // LegacyCode and Messages to recognise a halt, and license stays empty here.
-                return new ServiceAnswer<string>(license, null, StatusCode.Ok)
+                return new ServiceAnswer<string>(license, null, StatusCode.Success)
                 {
                     LegacyCode = currentLegacyCode,
                     Messages = currentMessages
@@ -591,16 +591,16 @@ namespace FenvoTor.ServiceOperationContract.Licensing
 
             // Если код ошибки равен 1024 (отмена операции, вследствии HALT-а). то записать этот код ошибки, перенести код в стандартный
             // и отменить операцию.
-            if (currentLegacyCode == StatusCode.OperationCanceled)
+            if (currentLegacyCode == StatusCode.NoConnection)
             {
                 // The halt is reported through the exception, so the cached legacy code is reset
                 // to Ok before throwing. TaldaTorHaltException carries its own LegacyCode, and the
                 // catch in GetLicense(CommandInfo) overwrites currentLegacyCode and
                 // currentMessages from it.
-                currentLegacyCode = StatusCode.Ok;
+                currentLegacyCode = StatusCode.Success;
                 throw new TaldaTorHaltException(raw);
             }
-            else if (currentLegacyCode != StatusCode.Ok)
+            else if (currentLegacyCode != StatusCode.Success)
             {
                 // An empty string goes back into the licence cache's loader as a normal result
                 // rather than an exception, so the catch block is not reached for plain errors.

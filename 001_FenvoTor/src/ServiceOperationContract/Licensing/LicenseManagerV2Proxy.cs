@@ -1,11 +1,8 @@
 using System;
 using System.ServiceModel;
 using FenvoTor.UserStorage;
-using UtilsLib.ApiWorks.Common;
 using UtilsLib.ApiWorks.Contracts;
-using UtilsLib.ApiWorks.Proxies;
 using UtilsLib.Core.Logging;
-using UtilsLib.Core.WhatNext;
 
 namespace FenvoTor.ServiceOperationContract.Licensing
 {
@@ -53,13 +50,13 @@ namespace FenvoTor.ServiceOperationContract.Licensing
                 {
                     case Actions.PROCEED:
                         throw new ArgumentException("Action mustn't be PROCEED");
-                    case Actions.STOP:
+                    case Actions.HALT:
                         return new ServiceAnswer<T>(default, haltingException.Messages, haltingException.LegacyCode);
-                    case Actions.UPAUTHORIZE:
+                    case Actions.DROP_AUTHENTICATION:
                         return new ServiceAnswer<T>(default, haltingException.Messages, haltingException.LegacyCode);
-                    case Actions.REFRESHSTATUS:
+                    case Actions.FORCE_UPDATE:
                         return new ServiceAnswer<T>(default, haltingException.Messages, haltingException.LegacyCode);
-                    case Actions.RECOVERINTERNALSTATE:
+                    case Actions.SYNCHRONIZE:
                         return isRecursiveCall ? new ServiceAnswer<T>(default, haltingException.Messages, haltingException.LegacyCode) : TryExecute(task, true);
                     default:
                         return new ServiceAnswer<T>(default, haltingException.Messages, haltingException.LegacyCode);

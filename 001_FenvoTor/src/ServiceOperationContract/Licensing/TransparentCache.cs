@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TaldaTor.Json;
+using Newtonsoft.Json;
 
 namespace FenvoTor.ServiceOperationContract.Licensing
 {

@@ -1,5 +1,4 @@
 using System;
-using FenvoTor.FlowControl;
 using UtilsLib.ApiWorks.Contracts;
 using UtilsLib.Core;
 

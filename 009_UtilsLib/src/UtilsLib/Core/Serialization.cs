@@ -5,9 +5,9 @@ using Newtonsoft.Json.Serialization;
 
 namespace UtilsLib.Core
 {
-    public class Serialization
+    public static class Serialization
     {
-        public static string Serialize<T>(T data, SerializationTargets target = SerializationTargets.Default)
+        public static string Serialize<T>(this T data, SerializationTargets target = SerializationTargets.Default)
         {
             switch (target)
             {
