@@ -39,6 +39,33 @@ namespace FenvoTor.Tests
         }
 
         [Fact]
+        public void CyviTiaContractsReadTheServiceAnswers()
+        {
+            var host = new HostedService();
+            host.Start();
+            try
+            {
+                var client = new ChannelFactory<CyviTia.FenvoTorV2.ILicenseManagerV2>(new BasicHttpBinding(),
+                    new EndpointAddress("http://127.0.0.1:18073/LicenseManager/V2")).CreateChannel();
+                var trial = client.RequestTrial("wire-user");
+                Assert.Equal(StatusCode.NotAllowed, trial.LegacyCode);
+                Assert.Equal("trial-refused", trial.Messages.Single().Id);
+                Assert.Equal(WarningLevel.Warning, trial.Messages.Single().Type);
+
+                StandIn.SignIn("wire-user");
+                var info = client.GetUserInfo("wire-user");
+                Assert.Equal(StatusCode.Success, info.LegacyCode);
+                Assert.EndsWith("@example.test", info.Data.Email);
+                Assert.Equal("Sheet Numbering", info.Data.AvailableAddins[0].Name);
+                Assert.Equal("1.0", info.Data.AvailableAddins[0].Versions[0].Version);
+            }
+            finally
+            {
+                host.Stop();
+            }
+        }
+
+        [Fact]
         public void TrialIsRefusedAndNoUserIsStored()
         {
             var answer = service.RequestTrial("trial-user");
