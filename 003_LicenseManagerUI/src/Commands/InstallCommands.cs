@@ -7,6 +7,7 @@ using LicenseManagerUI.Localizer;
 using LicenseManagerUI.Models;
 using UtilsLib.ApiWorks.Contracts;
 using UtilsLib.Installation;
+using LicenseManagerUpdater;
 using UtilsLib.WPF.Commands;
 using LicenseManagerUI.Views;
 using Application = LicenseManagerUI.Models.Application;

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using LicenseManagerUI.Commands;
 using LicenseManagerUI.Helpers;
 using LicenseManagerUI.Models;
-using LicenseManagerUI.Properties;
 using UtilsLib.ApiWorks.Contracts;
 using UtilsLib.WPF.Commands;
 

@@ -6,7 +6,6 @@ using System.Windows;
 using CyviTia.FenvoTorV2;
 using LicenseManagerUI.Helpers;
 using LicenseManagerUI.Models;
-using LicenseManagerUI.Properties;
 using LicenseManagerUI.Views;
 using UtilsLib.ApiWorks.Contracts;
 using UtilsLib.Installation;

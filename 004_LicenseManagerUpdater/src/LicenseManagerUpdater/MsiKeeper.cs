@@ -10,6 +10,10 @@ namespace LicenseManagerUpdater
     {
         public readonly DirectoryInfo TempFolder;
         public readonly bool IsTempFolderDelete;
+        /// <summary>
+        /// Downloads the installer; a window can follow its progress.
+        /// </summary>
+        public WebClient WebClient { get; } = new WebClient();
 
         public MsiKeeper(string tempFolder = null, bool isTempFolderDelete = true)
         {
@@ -59,7 +63,7 @@ namespace LicenseManagerUpdater
 
             if(!isFileAlreadyInTempFolder)
             {
-                using (var client = new WebClient())
+                var client = WebClient;
                 {
                     var securityProtocolOld = ServicePointManager.SecurityProtocol;
                     ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls |
@@ -132,6 +136,7 @@ namespace LicenseManagerUpdater
 
         public void Dispose()
         {
+            WebClient.Dispose();
             if (IsTempFolderDelete)
             {
                 TempFolder.Delete(recursive: true);

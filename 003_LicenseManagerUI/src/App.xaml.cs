@@ -1,0 +1,6 @@
+namespace LicenseManagerUI
+{
+    public partial class App : System.Windows.Application
+    {
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Windows.Input;
+
+namespace UtilsLib.WPF.Commands
+{
+    /// <summary>
+    /// A command that runs the given action; it can always execute.
+    /// </summary>
+    public class RelayCommand : ICommand
+    {
+        private readonly Action<object> execute;
+
+        public RelayCommand(Action<object> execute)
+        {
+            this.execute = execute;
+        }
+
+        public event EventHandler CanExecuteChanged { add { } remove { } }
+
+        public bool CanExecute(object parameter) => true;
+
+        public void Execute(object parameter) => execute(parameter);
+    }
+}
