@@ -13,7 +13,7 @@ namespace LicenseManagerUI.ViewModels
 			// The busy flag drives the loading animation directly.
 			this.BindProperties(application, nameof(application.IsBusy), nameof(this.AnimationVisibility));
 
-			// Every mode except DemoUser counts as full mode.
+			// Every mode except AuthoriseOnly counts as full mode.
 			this.BindProperties(application, nameof(application.UiMode), nameof(this.IsFullMode),
 				it => !((UiMode)it == UiMode.AuthoriseOnly));
 
