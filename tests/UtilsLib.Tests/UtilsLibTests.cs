@@ -1,13 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using Prism.Mvvm;
 using UtilsLib.ApiWorks.Contracts;
 using UtilsLib.ApiWorks.ServerInterface;
 using UtilsLib.Core;
+using UtilsLib.WPF;
 using Xunit;
 
 namespace UtilsLib.Tests
@@ -20,6 +23,55 @@ namespace UtilsLib.Tests
             string modelName = System.IO.File.ReadAllLines("/proc/cpuinfo").First(line => line.StartsWith("model name")).Split(':')[1].Trim();
             Assert.Contains(modelName, SensitiveData.GetUniqueHardwareInfo());
             Assert.Equal(Environment.UserName, SensitiveData.GetCurrentUserName().Split('/').Last());
+        }
+    }
+
+    public class ViewModelBaseTests
+    {
+        private class Row : BindableBase
+        {
+            private string selected;
+            public string Selected { get => selected; set => SetProperty(ref selected, value); }
+            public BindingList<string> Messages { get; } = new BindingList<string>();
+        }
+
+        private class SampleViewModel : ViewModelBase
+        {
+            private string selected;
+            public string Selected { get => selected; set => SetProperty(ref selected, value); }
+            public string FirstMessage { get; private set; }
+
+            public void Bind(Row row, string sourceProperty, string targetProperty, Func<object, object> converter = null) =>
+                BindProperties(row, sourceProperty, targetProperty, converter);
+        }
+
+        [Fact]
+        public void OneWayTargetFollowsTheBoundListsContents()
+        {
+            var row = new Row();
+            var viewModel = new SampleViewModel();
+            viewModel.Bind(row, nameof(Row.Messages), nameof(SampleViewModel.FirstMessage), it => ((IEnumerable<string>)it).FirstOrDefault());
+
+            row.Messages.Add("error");
+            Assert.Equal("error", viewModel.FirstMessage);
+            row.Messages.Clear();
+            Assert.Null(viewModel.FirstMessage);
+        }
+
+        [Fact]
+        public void BindingATargetAgainReplacesItsEarlierBinding()
+        {
+            var first = new Row { Selected = "a" };
+            var second = new Row { Selected = "b" };
+            var viewModel = new SampleViewModel();
+            viewModel.Bind(first, nameof(Row.Selected), nameof(SampleViewModel.Selected));
+            viewModel.Bind(second, nameof(Row.Selected), nameof(SampleViewModel.Selected));
+
+            viewModel.Selected = null;
+            Assert.Equal("a", first.Selected);
+            Assert.Null(second.Selected);
+            first.Selected = "c";
+            Assert.Null(viewModel.Selected);
         }
     }
 

@@ -32,7 +32,7 @@ namespace LicenseManagerUI.Commands
 
         public Task ExecuteAsync(T parameter) => execute(parameter);
 
-        bool ICommand.CanExecute(object parameter) => CanExecute((T)parameter);
+        bool ICommand.CanExecute(object parameter) => CanExecute(parameter is T t ? t : default);
 
         public void Execute(object parameter) => ExecuteAsync((T)parameter).FireAndForgetSafeAsync(errorHandler);
     }
