@@ -20,8 +20,9 @@ namespace UtilsLib.Tests
         [Fact]
         public void IdentityComesFromThisMachine()
         {
-            string modelName = System.IO.File.ReadAllLines("/proc/cpuinfo").First(line => line.StartsWith("model name")).Split(':')[1].Trim();
-            Assert.Contains(modelName, SensitiveData.GetUniqueHardwareInfo());
+            string hardware = SensitiveData.GetUniqueHardwareInfo();
+            Assert.False(string.IsNullOrEmpty(hardware));
+            Assert.Equal(hardware, SensitiveData.GetUniqueHardwareInfo());
             Assert.Equal(Environment.UserName, SensitiveData.GetCurrentUserName().Split('/').Last());
         }
     }

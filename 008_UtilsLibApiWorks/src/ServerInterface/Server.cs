@@ -222,7 +222,7 @@ namespace UtilsLib.ApiWorks.ServerInterface
                     //There is no way to reach the server, completely.
                     if (response == null)
                     {
-                        // ServerUnreachable is kept apart from ServerError so callers can tell "no
+                        // NoConnection is kept apart from ServerError so callers can tell "no
                         // connection" from "the server answered with an error".
                         var generalAnswer = new TAnswer {OperationStatus = (int)StatusCode.NoConnection};
                         return generalAnswer;

@@ -217,7 +217,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
                     localUser);
 
                 // OperationStatus is compared with 0 directly, while the result flag uses
-                // IsStatus(Ok). Both have to agree for a released account to also be cleared
+                // IsStatus(Success). Both have to agree for a released account to also be cleared
                 // locally.
                 if (raw.OperationStatus == 0)
                 {
@@ -479,7 +479,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
                 }
             }
 
-            // An unknown user gets an empty value with Ok rather than ServiceAuthorisationLost,
+            // An unknown user gets an empty value with Success rather than Unauthorized,
             // unlike the other operations.
             return new ServiceAnswer<string>(string.Empty, null, StatusCode.Success);
         }
@@ -559,7 +559,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
                     currentMessages = kuhex.Messages;
                 }
 
-                // The outer status is always Ok, even on a miss. A client is expected to look at
+                // The outer status is always Success, even on a miss. A client is expected to look at
                 // LegacyCode and Messages to recognise a halt, and license stays empty here.
                 return new ServiceAnswer<string>(license, null, StatusCode.Success)
                 {
@@ -594,7 +594,7 @@ namespace FenvoTor.ServiceOperationContract.Licensing
             if (currentLegacyCode == StatusCode.NoConnection)
             {
                 // The halt is reported through the exception, so the cached legacy code is reset
-                // to Ok before throwing. TaldaTorHaltException carries its own LegacyCode, and the
+                // to Success before throwing. TaldaTorHaltException carries its own LegacyCode, and the
                 // catch in GetLicense(CommandInfo) overwrites currentLegacyCode and
                 // currentMessages from it.
                 currentLegacyCode = StatusCode.Success;
