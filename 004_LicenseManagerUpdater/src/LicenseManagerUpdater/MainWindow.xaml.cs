@@ -72,7 +72,8 @@ namespace LicenseManagerUpdater
                     installationProcess.Start();
                     await installationProcess.WaitForExitAsync();
                     Logger.WriteLine("Installation completed");
-                    if (installationProcess.ExitCode == 0)
+                    // 3010: installed, and a restart is needed to finish.
+                    if (installationProcess.ExitCode == 0 || installationProcess.ExitCode == 3010)
                     {
                         Logger.WriteLine("Starting UI.");
                         Process.Start(App.Callback);

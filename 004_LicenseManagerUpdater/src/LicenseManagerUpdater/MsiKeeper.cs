@@ -72,14 +72,14 @@ namespace LicenseManagerUpdater
 
                     try
                     {
-                        // if link uses HTTPS. Case if SSL is not installed and link wasn't changed manually
-                        // the fallback uses link with HTTP
+                        // A failed HTTPS download is not retried over plain HTTP, where the
+                        // installer could be replaced in transit; only an HTTP link is tried again.
                         try
                         {
                             // https
                             await client.DownloadFileTaskAsync(new System.Uri(downloadLink), destinationPath);
                         }
-                        catch
+                        catch when (!downloadLink.StartsWith("https", StringComparison.OrdinalIgnoreCase))
                         {
                             // http
                             downloadLink = downloadLink.Replace("https", "http");
@@ -115,13 +115,30 @@ namespace LicenseManagerUpdater
                 return null;
             }
             string newPath = Path.ChangeExtension(destinationPath, ".msi");
+            File.Delete(newPath);
             File.Move(destinationPath, newPath);
             return newPath;
         }
 
         private string GetMsiFromZip(string destinationPath)
         {
-            ZipFile.ExtractToDirectory(destinationPath, TempFolder.FullName);
+            // A kept temp folder may hold the files of an earlier extraction, so they are overwritten.
+            using (ZipArchive archive = ZipFile.OpenRead(destinationPath))
+            {
+                foreach (ZipArchiveEntry entry in archive.Entries)
+                {
+                    string entryPath = Path.GetFullPath(Path.Combine(TempFolder.FullName, entry.FullName));
+                    if (!entryPath.StartsWith(TempFolder.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
+                    {
+                        throw new IOException("Zip entry is outside the temp folder: " + entry.FullName);
+                    }
+                    Directory.CreateDirectory(Path.GetDirectoryName(entryPath));
+                    if (entry.Name.Length > 0)
+                    {
+                        entry.ExtractToFile(entryPath, overwrite: true);
+                    }
+                }
+            }
 
             foreach (var file in TempFolder.EnumerateFiles())
             {

@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
@@ -11,15 +12,18 @@ namespace LicenseManagerUpdater
         {
             TaskCompletionSource<object> tcs = new TaskCompletionSource<object>();
             process.EnableRaisingEvents = true;
-            process.Exited += (sender, args) =>
+            EventHandler exited = (sender, args) =>
             {
                 tcs.TrySetResult(null);
             };
+            process.Exited += exited;
 
             if (cancellationToken != default(CancellationToken))
             {
-                cancellationToken.Register(tcs.SetCanceled);
+                CancellationTokenRegistration registration = cancellationToken.Register(() => tcs.TrySetCanceled());
+                tcs.Task.ContinueWith(_ => registration.Dispose());
             }
+            tcs.Task.ContinueWith(_ => process.Exited -= exited);
 
             return tcs.Task;
         }
