@@ -66,8 +66,10 @@ namespace FenvoTor
             try
             {
                 UpdateLanguageConfig();
-                ServiceController serviceController = new ServiceController(Configuration.ServiceName);
-                serviceController.Start();
+                using (ServiceController serviceController = new ServiceController(Configuration.ServiceName))
+                {
+                    serviceController.Start();
+                }
                 SetServiceRecoveryActions();
             }
             catch (Exception ex)

@@ -154,6 +154,7 @@ namespace FenvoTor.Tests
             var answer = service.GetCustomProperty(ManifestCode, "1.0", "property-user", "plan", 60000);
             Assert.Equal(string.Empty, answer.Data);
             Assert.Equal(StatusCode.NotAllowed, answer.LegacyCode);
+            Assert.Equal(string.Empty, service.GetCustomProperty(ManifestCode, "9.9", "property-user", "plan", 60000).Data);
         }
 
         [Fact]

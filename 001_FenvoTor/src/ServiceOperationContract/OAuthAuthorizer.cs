@@ -114,7 +114,7 @@ namespace FenvoTor.ServiceOperationContract
 			catch (CryptographicException cryptoException)
 			{
 				Logger.WriteLine($"Unable to generate token. Cryptography exception. {cryptoException.Message}.");
-				return (AuthStatus.Success, null);
+				return (AuthStatus.ServerError, null);
 			}
 		}
 

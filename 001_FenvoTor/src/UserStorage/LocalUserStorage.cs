@@ -18,6 +18,7 @@ namespace FenvoTor.UserStorage
     {
         #region Singleton
         private static LocalUserStorage instance;
+        private static readonly object creationLock = new object();
 
         private readonly string pathToStorage;
         private readonly ToolsBox cryptoWrapper;
@@ -29,9 +30,12 @@ namespace FenvoTor.UserStorage
             var pathToStorage = (path ?? Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location))
                 + "\\" + Configuration.CacheFileName;
 
-            if (instance == null)
+            lock (creationLock)
             {
-                instance = new LocalUserStorage(pathToStorage);
+                if (instance == null)
+                {
+                    instance = new LocalUserStorage(pathToStorage);
+                }
             }
             lock (instance)
             {

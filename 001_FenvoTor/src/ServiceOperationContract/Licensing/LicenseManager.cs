@@ -431,6 +431,12 @@ namespace FenvoTor.ServiceOperationContract.Licensing
                     versionId = GetVersionId(manCode, version, localUser);
                 }
 
+                // Add-in version not available to the user: there is no property to ask for.
+                if (versionId == null)
+                {
+                    return new ServiceAnswer<string>(string.Empty, null, StatusCode.NotAllowed);
+                }
+
                 // Если свойства не получены - то вернуть пустоту.
                 if (localUser.Properties.ContainsKey(versionId) && localUser.Properties[versionId].ContainsKey(key))
                 {
