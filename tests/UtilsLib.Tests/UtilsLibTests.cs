@@ -125,6 +125,7 @@ namespace UtilsLib.Tests
             versions.Sort();
             Assert.Equal(new[] { "1.9", "1.10", "2.0" }, versions.Select(v => v.Version));
             Assert.Equal(0, new VersionInfo { Version = "1.2" }.CompareTo(new VersionInfo { Version = "1.2.5" }));
+            Assert.Equal(0, new VersionInfo { Version = "1.2.5" }.CompareTo(new VersionInfo { Version = "1.2" }));
 
             var revits = new[] { "2021", "2019", "2020" }.Select(v => new RevitVersionInfo { RevitVersion = v }).ToList();
             revits.Sort();
@@ -133,12 +134,20 @@ namespace UtilsLib.Tests
         }
 
         [Fact]
-        public void RequestsCarryFieldsInJsonOnly()
+        public void RequestsCarryTheirFieldsInQueryAndJson()
         {
             var request = new GetLicenseRequest { AddinGuid = "a b", Version = "1.0", UserName = "me" };
-            Assert.Equal(string.Empty, request.ToQueryString());
+            Assert.Equal(new[] { "AddinGuid=a+b", "UserName=me", "Version=1.0" }, request.ToQueryString().Split('&').OrderBy(p => p));
             Assert.Contains("\"AddinGuid\":\"a b\"", request.ToJson());
             Assert.Contains("\"UserName\":\"me\"", request.ToJson());
+        }
+
+        [Fact]
+        public void MessagesThatDifferOnlyInTextAreOne()
+        {
+            var first = new ServerMessage { Message = "Licence refused.", Type = WarningLevel.Warning, Id = "license-refused" };
+            var second = new ServerMessage { Message = "Lizenz verweigert.", Type = WarningLevel.Warning, Id = "license-refused" };
+            Assert.Single(new HashSet<ServerMessage> { first, second });
         }
     }
 
@@ -171,6 +180,27 @@ namespace UtilsLib.Tests
 
                 var answer = Server.GetInstance().SendLicenseRequest(new GetLicenseRequest { UserName = "me" }, new Credentials { Token = "t" });
                 Assert.Equal(StatusCode.ServerError, answer.OperationStatus.ToStatusCode());
+            }
+        }
+
+        [Fact]
+        public async Task HeaderOfACopyStaysOffTheSingleton()
+        {
+            Server.GetInstance().WithHeader("TaldaTor-Test", "copy");
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add("http://127.0.0.1:18071/");
+                listener.Start();
+                var header = Task.Run(() =>
+                {
+                    var context = listener.GetContext();
+                    string value = context.Request.Headers["TaldaTor-Test"];
+                    context.Response.Close();
+                    return value;
+                });
+
+                Server.GetInstance().SendUpdateRequest(new UpdateRequest());
+                Assert.Null(await header);
             }
         }
     }

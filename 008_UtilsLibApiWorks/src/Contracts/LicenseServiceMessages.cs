@@ -104,13 +104,13 @@ namespace UtilsLib.ApiWorks.Contracts {
 
         /// <summary>
         /// Compares dot-separated numeric parts left to right, for example "1.10" is greater than
-        /// "1.9". Only this version's part count is walked, so "1.2" and "1.2.5" compare as equal.
+        /// "1.9". Only the parts both versions have are walked, so "1.2" and "1.2.5" compare as equal.
         /// </summary>
         public int CompareTo( VersionInfo other ) {
             var thisVersions = Version.Split(new char[] { '.' });
             var otherVersions = other.Version.Split(new char[] { '.' });
 
-            for( int i = 0; i < thisVersions.Length; i++ ) {
+            for( int i = 0; i < Math.Min( thisVersions.Length, otherVersions.Length ); i++ ) {
                 var thisValue = int.Parse( thisVersions[i] );
                 var otherValue = int.Parse( otherVersions[i] );
                 if( thisValue > otherValue ) {
@@ -142,9 +142,9 @@ namespace UtilsLib.ApiWorks.Contracts {
 
         public string ToQueryString() {
             return string.Join( "&",
-                GetType().GetProperties()
-                    .Where( property => property.GetValue( this ) != null )
-                    .Select( property => property.Name + "=" + HttpUtility.UrlEncode( property.GetValue( this ).ToString() ) ) );
+                GetType().GetFields()
+                    .Where( field => field.GetValue( this ) != null )
+                    .Select( field => field.Name + "=" + HttpUtility.UrlEncode( field.GetValue( this ).ToString() ) ) );
         }
     }
 
@@ -212,13 +212,12 @@ namespace UtilsLib.ApiWorks.Contracts {
         }
 
         /// <summary>
-        /// Combines the fields with the common multiply-by-397 and XOR pattern. Unchecked lets the
-        /// multiplication wrap on overflow instead of throwing.
+        /// Combines the fields that decide equality with the common multiply-by-397 and XOR pattern.
+        /// Unchecked lets the multiplication wrap on overflow instead of throwing.
         /// </summary>
         public override int GetHashCode() {
             unchecked {
-                var hashCode = ( Message != null ? Message.GetHashCode() : 0 );
-                hashCode = ( hashCode * 397 ) ^ (int)Type;
+                var hashCode = (int)Type;
                 hashCode = ( hashCode * 397 ) ^ ( Id != null ? Id.GetHashCode() : 0 );
                 hashCode = ( hashCode * 397 ) ^ ( Url != null ? Url.GetHashCode() : 0 );
                 return hashCode;

@@ -34,7 +34,7 @@ namespace UtilsLib.ApiWorks.ServerInterface
 
         private Server(Server server)
         {
-            this.headers = server.headers;
+            this.headers = new Dictionary<string, string>(server.headers);
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace UtilsLib.ApiWorks.ServerInterface
             Server newInstance = new Server(this);
             if (headers.ContainsKey(name))
             {
-                headers[name] = value;
+                newInstance.headers[name] = value;
             }
             else
             {
@@ -210,9 +210,9 @@ namespace UtilsLib.ApiWorks.ServerInterface
                     }
                     break;
 
-                case HttpRequestException httpRequestException:
+                case HttpRequestException httpRequestException when httpRequestException.InnerException != null:
                     // The HttpRequestException is classified by its inner exception, not by
-                    // itself.
+                    // itself; one without an inner exception is a generic ServerError below.
                     return HandleException<TAnswer>(httpRequestException.InnerException);
 
                 case WebException webException:

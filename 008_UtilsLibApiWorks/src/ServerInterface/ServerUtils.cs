@@ -21,7 +21,7 @@ namespace UtilsLib.ApiWorks.ServerInterface {
         /// the HTTP status. Data is the query string for GET and the JSON body for POST.
         /// </summary>
         public static async Task<string> SendRequestAsync( MethodConfig config, Credentials authority, string data, Dictionary<string, string> headers = null ) {
-            var client = new HttpClient();
+            using var client = new HttpClient();
             client.DefaultRequestHeaders.Accept.Add( new MediaTypeWithQualityHeaderValue( "application/json" ) );
 
             // Each supported authorization type is tried in order. A missing token only skips the
