@@ -84,10 +84,11 @@ namespace ResetAndReport
             // moves the working folder.
             var logsFromServiceFolder = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) ?? throw new InvalidOperationException(), LogFileName);
 
-            // File.Copy throws if either log is absent, so a missing log stops the run before
-            // packing and restart.
-            File.Copy(logsFromAppData, Path.Combine(_tempFolder.FullName, "UILog.txt"));
-            File.Copy(logsFromServiceFolder, Path.Combine(_tempFolder.FullName, "ServiceLog.txt"));
+            // A missing log is left out of the report, so the run still packs and restarts.
+            if (File.Exists(logsFromAppData))
+                File.Copy(logsFromAppData, Path.Combine(_tempFolder.FullName, "UILog.txt"));
+            if (File.Exists(logsFromServiceFolder))
+                File.Copy(logsFromServiceFolder, Path.Combine(_tempFolder.FullName, "ServiceLog.txt"));
         }
 
         private static void StopService(string serviceName)

@@ -102,16 +102,22 @@ namespace RevitAddinInstaller
         void CreateAddins()
         {
             var products = GetTargetRevitProducts();
+            var failures = new List<string>();
             foreach (var product in products)
             {
+                // A failure for one copy doesn't stop the others; all of them are reported after.
                 try
                 {
                     CreateAddin(product);
                 }
-                catch
+                catch (Exception ex)
                 {
-                    //ignore runtime exceptions
+                    failures.Add(product.Version + ": " + ex.Message);
                 }
+            }
+            if (failures.Any())
+            {
+                throw new InstallException(string.Join("\n", failures));
             }
         }
 

@@ -26,7 +26,7 @@ namespace System.Management
         internal ManagementObject(Dictionary<string, object> properties) : base(properties) { }
     }
 
-    public class ManagementObjectCollection : IEnumerable<ManagementObject>
+    public class ManagementObjectCollection : IEnumerable<ManagementObject>, IDisposable
     {
         private readonly List<ManagementObject> objects;
 
@@ -40,9 +40,12 @@ namespace System.Management
         public IEnumerator<ManagementObject> GetEnumerator() => objects.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        // The answers are read into memory at once, so there is nothing to release.
+        public void Dispose() { }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private const string DmiFolder = "/sys/class/dmi/id";
         private readonly string wmiClass;
@@ -53,6 +56,8 @@ namespace System.Management
         {
             wmiClass = queryString.Split(' ').SkipWhile(word => !word.Equals("FROM", StringComparison.OrdinalIgnoreCase)).Skip(1).FirstOrDefault();
         }
+
+        public void Dispose() { }
 
         public ManagementObjectCollection Get()
         {

@@ -85,6 +85,10 @@ namespace Tools.Tests
 
             Run("ResetAndReport.exe", $"\"{cacheFolder}\"");
             Assert.Single(Directory.GetFiles(home, "report-*(1).zip"));
+
+            File.Delete(UiLog);
+            Run("ResetAndReport.exe", $"\"{cacheFolder}\"");
+            Assert.Equal(new[] { "ServiceLog.txt" }, Entries(Directory.GetFiles(home, "report-*(2).zip").Single()));
         }
 
         public void Dispose() => Directory.Delete(home, true);

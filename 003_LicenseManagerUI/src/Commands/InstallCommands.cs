@@ -70,8 +70,15 @@ namespace LicenseManagerUI.Commands
                     App.CurrentMessage = LocalizationHelper.GetLocalizedText(LocalizationStringId.DownloadingStateText);
                     var down_win = new DownloadWindow(keeper.WebClient, ModelBase<Addin>.Instance.CurrentAddinName);
                     down_win.Show();
-                    var path = await keeper.GetLocalMsiFile(url);
-                    down_win?.Close();
+                    string path;
+                    try
+                    {
+                        path = await keeper.GetLocalMsiFile(url);
+                    }
+                    finally
+                    {
+                        down_win?.Close();
+                    }
                     App.CurrentMessage = LocalizationHelper.GetLocalizedText(LocalizationStringId.InstallingStateText);
                     MsiInstaller.InstallMsi(path);
                 }

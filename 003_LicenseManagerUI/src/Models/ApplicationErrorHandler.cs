@@ -31,8 +31,16 @@ namespace LicenseManagerUI.Models
                     result = false;
                     break;
             }
-            // Runs for every error, so a failed call still clears IsBusy.
-            Application.Instance.SetFree();
+            // Runs for every error, so a failed call still clears IsBusy. The busy mutex is not
+            // held here when the command failed before SetBusy or after its own SetFree, or on
+            // another thread; then there is nothing to release.
+            try
+            {
+                Application.Instance.SetFree();
+            }
+            catch (ApplicationException)
+            {
+            }
             return result;
         }
     }

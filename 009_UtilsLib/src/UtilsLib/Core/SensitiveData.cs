@@ -12,9 +12,10 @@ namespace UtilsLib.Core
         {
             StringBuilder computerInfo = new StringBuilder();
 
-            ManagementObjectSearcher processorSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_Processor");
+            using ManagementObjectSearcher processorSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_Processor");
+            using ManagementObjectCollection processors = processorSearcher.Get();
 
-            foreach (ManagementObject processor in processorSearcher.Get())
+            foreach (ManagementObject processor in processors)
             {
                 // Each processor contributes cores, id, name and socket with no separator, so the
                 // fingerprint is one concatenated string whose value depends on WMI enumeration
@@ -27,18 +28,20 @@ namespace UtilsLib.Core
 
             // BIOS and baseboard values follow the processor data; reordering these blocks changes
             // every existing fingerprint.
-            ManagementObjectSearcher biosSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_BIOS");
+            using ManagementObjectSearcher biosSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_BIOS");
+            using ManagementObjectCollection bioses = biosSearcher.Get();
 
-            foreach (ManagementObject share in biosSearcher.Get())
+            foreach (ManagementObject share in bioses)
             {
                 computerInfo.Append(share["Manufacturer"]);
                 computerInfo.Append(share["Name"]);
                 computerInfo.Append(share["Version"]);
             }
 
-            ManagementObjectSearcher baseBoardSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_BaseBoard");
+            using ManagementObjectSearcher baseBoardSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_BaseBoard");
+            using ManagementObjectCollection baseBoards = baseBoardSearcher.Get();
 
-            foreach (ManagementObject share in baseBoardSearcher.Get())
+            foreach (ManagementObject share in baseBoards)
             {
                 computerInfo.Append(share["Product"]);
             }
@@ -83,7 +86,8 @@ namespace UtilsLib.Core
 
         private static string GetUserNameFromSecurityCredentials()
         {
-            string name = WindowsIdentity.GetCurrent().Name;
+            using WindowsIdentity identity = WindowsIdentity.GetCurrent();
+            string name = identity.Name;
             return name.Replace('\\', '/');
         }
 
@@ -95,10 +99,11 @@ namespace UtilsLib.Core
 
         private static string GetUserNameFromRegister()
         {
-            ManagementObjectSearcher usernameSearcher = new ManagementObjectSearcher("SELECT UserName FROM Win32_ComputerSystem");
+            using ManagementObjectSearcher usernameSearcher = new ManagementObjectSearcher("SELECT UserName FROM Win32_ComputerSystem");
+            using ManagementObjectCollection systems = usernameSearcher.Get();
             // Takes only the first Win32_ComputerSystem instance; a missing instance or null
             // UserName yields null.
-            string userName = (string)usernameSearcher.Get().Cast<ManagementBaseObject>().FirstOrDefault()?["UserName"];
+            string userName = (string)systems.Cast<ManagementBaseObject>().FirstOrDefault()?["UserName"];
             return userName?.Replace('\\', '/');
         }
     }
