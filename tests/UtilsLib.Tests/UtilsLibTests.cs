@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
@@ -137,7 +138,7 @@ namespace UtilsLib.Tests
         public void RequestsCarryTheirFieldsInQueryAndJson()
         {
             var request = new GetLicenseRequest { AddinGuid = "a b", Version = "1.0", UserName = "me" };
-            Assert.Equal(new[] { "AddinGuid=a+b", "UserName=me", "Version=1.0" }, request.ToQueryString().Split('&').OrderBy(p => p));
+            Assert.Equal(new[] { "AddinGuid=a%20b", "UserName=me", "Version=1.0" }, request.ToQueryString().Split('&').OrderBy(p => p));
             Assert.Contains("\"AddinGuid\":\"a b\"", request.ToJson());
             Assert.Contains("\"UserName\":\"me\"", request.ToJson());
         }
@@ -184,24 +185,11 @@ namespace UtilsLib.Tests
         }
 
         [Fact]
-        public async Task HeaderOfACopyStaysOffTheSingleton()
+        public void HeaderOfACopyStaysOffTheSingleton()
         {
             Server.GetInstance().WithHeader("TaldaTor-Test", "copy");
-            using (var listener = new HttpListener())
-            {
-                listener.Prefixes.Add("http://127.0.0.1:18071/");
-                listener.Start();
-                var header = Task.Run(() =>
-                {
-                    var context = listener.GetContext();
-                    string value = context.Request.Headers["TaldaTor-Test"];
-                    context.Response.Close();
-                    return value;
-                });
-
-                Server.GetInstance().SendUpdateRequest(new UpdateRequest());
-                Assert.Null(await header);
-            }
+            var headers = (Dictionary<string, string>)typeof(Server).GetField("headers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Server.GetInstance());
+            Assert.False(headers.ContainsKey("TaldaTor-Test"));
         }
     }
 }

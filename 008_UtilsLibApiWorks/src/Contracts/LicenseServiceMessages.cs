@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
 using System.Reflection;
-using System.Web;
 using UtilsLib.Core;
 
 namespace UtilsLib.ApiWorks.Contracts {
@@ -140,11 +139,15 @@ namespace UtilsLib.ApiWorks.Contracts {
             return Serialization.Serialize( this );
         }
 
+        /// <summary>
+        /// Escaped with Uri rather than HttpUtility: under Mono, HttpUtility's first use in a
+        /// service's own AppDomain hides its .config from the settings read after it.
+        /// </summary>
         public string ToQueryString() {
             return string.Join( "&",
                 GetType().GetFields()
                     .Where( field => field.GetValue( this ) != null )
-                    .Select( field => field.Name + "=" + HttpUtility.UrlEncode( field.GetValue( this ).ToString() ) ) );
+                    .Select( field => field.Name + "=" + Uri.EscapeDataString( field.GetValue( this ).ToString() ) ) );
         }
     }
 
