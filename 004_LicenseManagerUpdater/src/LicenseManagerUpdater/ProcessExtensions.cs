@@ -18,12 +18,16 @@ namespace LicenseManagerUpdater
             };
             process.Exited += exited;
 
+            CancellationTokenRegistration registration = default;
             if (cancellationToken != default(CancellationToken))
             {
-                CancellationTokenRegistration registration = cancellationToken.Register(() => tcs.TrySetCanceled());
-                tcs.Task.ContinueWith(_ => registration.Dispose());
+                registration = cancellationToken.Register(() => tcs.TrySetCanceled());
             }
-            tcs.Task.ContinueWith(_ => process.Exited -= exited);
+            tcs.Task.ContinueWith(_ =>
+            {
+                process.Exited -= exited;
+                registration.Dispose();
+            });
 
             return tcs.Task;
         }
