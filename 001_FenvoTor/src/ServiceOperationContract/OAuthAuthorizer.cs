@@ -30,7 +30,7 @@ namespace FenvoTor.ServiceOperationContract
 			}
 
 			var request = new DelegateRequest { Token = token };
-			var answer = Server.GetInstance().SenDelegateRequest(request);
+			var answer = Server.GetInstance().SendDelegateRequest(request);
 
 			if (answer.Status != AuthStatus.Success)
 			{
@@ -120,12 +120,10 @@ namespace FenvoTor.ServiceOperationContract
 
 		private void AddTempUser(string windowsUserName, string token)
 		{
-			var dueTime = TimeSpan.FromMilliseconds(-1);
-
 			var timer = new System.Threading.Timer((userName) =>
 			{
 				LocalUserStorage.GetInstance().DeleteUser((string)userName);
-			}, windowsUserName, TimeSpan.FromMinutes(5), dueTime);
+			}, windowsUserName, TimeSpan.FromMinutes(5), System.Threading.Timeout.InfiniteTimeSpan);
 
 
 			var existingUser = LocalUserStorage.GetInstance().FindUser(windowsUserName);

@@ -32,25 +32,25 @@ namespace LicenseManagerUpdater
             {
                 if (!isRecursiveCall)
                 {
-                    var ProgramData = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), TaldaTorFolder));
+                    var logFolder = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), TaldaTorFolder));
 
-                    if(!ProgramData.Exists)
+                    if(!logFolder.Exists)
                     {
-                        ProgramData.Create();
+                        logFolder.Create();
                     }
 
-                    WriteLine(message, Path.Combine(ProgramData.FullName, LogFileName), true);
+                    WriteLine(message, Path.Combine(logFolder.FullName, LogFileName), true);
                 }
             }
             catch (Exception ex)
             {
                 if (!isRecursiveCall)
                 {
-                    var ProgramData = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), TaldaTorFolder));
+                    var logFolder = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), TaldaTorFolder));
 
-                    if (!ProgramData.Exists)
+                    if (!logFolder.Exists)
                     {
-                        ProgramData.Create();
+                        logFolder.Create();
                     }
 
                     WriteLine(message + "with error in Logger\n" + 
@@ -58,7 +58,7 @@ namespace LicenseManagerUpdater
                         " Logger message: " + message + " \n" +
                         " Exception message: " + ex.Message + " \n" +
                         " Stack trace: " + ex.StackTrace, 
-                        Path.Combine(ProgramData.FullName, LogFileName), true);
+                        Path.Combine(logFolder.FullName, LogFileName), true);
                 }
             }
         }

@@ -63,34 +63,31 @@ namespace LicenseManagerUpdater
 
             if(!isFileAlreadyInTempFolder)
             {
-                var client = WebClient;
-                {
-                    var securityProtocolOld = ServicePointManager.SecurityProtocol;
-                    ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls |
-                                                           SecurityProtocolType.Tls11 |
-                                                           SecurityProtocolType.Tls12;
+                var securityProtocolOld = ServicePointManager.SecurityProtocol;
+                ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls |
+                                                       SecurityProtocolType.Tls11 |
+                                                       SecurityProtocolType.Tls12;
 
+                try
+                {
+                    // A failed HTTPS download is not retried over plain HTTP, where the
+                    // installer could be replaced in transit; only an HTTP link is tried again.
                     try
                     {
-                        // A failed HTTPS download is not retried over plain HTTP, where the
-                        // installer could be replaced in transit; only an HTTP link is tried again.
-                        try
-                        {
-                            // https
-                            await client.DownloadFileTaskAsync(new System.Uri(downloadLink), destinationPath);
-                        }
-                        catch when (!downloadLink.StartsWith("https", StringComparison.OrdinalIgnoreCase))
-                        {
-                            // http
-                            downloadLink = downloadLink.Replace("https", "http");
-                            await client.DownloadFileTaskAsync(new System.Uri(downloadLink), destinationPath);
-                        }
-
+                        // https
+                        await WebClient.DownloadFileTaskAsync(new System.Uri(downloadLink), destinationPath);
                     }
-                    finally
+                    catch when (!downloadLink.StartsWith("https", StringComparison.OrdinalIgnoreCase))
                     {
-                        ServicePointManager.SecurityProtocol = securityProtocolOld;
+                        // http
+                        downloadLink = downloadLink.Replace("https", "http");
+                        await WebClient.DownloadFileTaskAsync(new System.Uri(downloadLink), destinationPath);
                     }
+
+                }
+                finally
+                {
+                    ServicePointManager.SecurityProtocol = securityProtocolOld;
                 }
             }
 

@@ -306,7 +306,7 @@ namespace UtilsLib.ApiWorks.ServerInterface
         /// <summary>
         /// Allow clients to use an register as a Delegate user.
         /// </summary>
-        public DelegateAnswer  SenDelegateRequest(DelegateRequest request)
+        public DelegateAnswer SendDelegateRequest(DelegateRequest request)
         {
             return SendOAuthRequest<DelegateAnswer, DelegateRequest, string>(request, OAuthMethodsConfig.DelegateAuthConfig, null);
         }

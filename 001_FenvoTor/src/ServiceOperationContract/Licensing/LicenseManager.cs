@@ -336,13 +336,13 @@ namespace FenvoTor.ServiceOperationContract.Licensing
             UpdateRequest request = new UpdateRequest();
             UpdateAnswer raw = LicenseApi.SendUpdateRequest(request);
 
-            TaldaTor.Toolbox.Version remoteVersion = new TaldaTor.Toolbox.Version("1.9.1");
+            TaldaTor.Toolbox.Version localVersion = new TaldaTor.Toolbox.Version(TaldaTor.LicenseManager.Utils.Version.AssemblyVersion);
             // The server version is parsed before the status is checked, so a failed answer still
             // has to carry a parseable Version.
-            TaldaTor.Toolbox.Version localVersion = new TaldaTor.Toolbox.Version(raw.Version);
+            TaldaTor.Toolbox.Version remoteVersion = new TaldaTor.Toolbox.Version(raw.Version);
 
             // Если результат успешный и версия отличается, то вернуть Url на обновление.
-            bool isFoundNewVersion = remoteVersion.CompareTo(localVersion) < 0;
+            bool isFoundNewVersion = localVersion.CompareTo(remoteVersion) < 0;
             return new ServiceAnswer<string>(
                 raw.IsStatus(StatusCode.Success) && isFoundNewVersion ? raw.Url : string.Empty,
                 raw.Messages,
