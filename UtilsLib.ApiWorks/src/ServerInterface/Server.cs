@@ -224,13 +224,11 @@ namespace UtilsLib.ApiWorks.ServerInterface
                     {
                         // NoConnection is kept apart from ServerError so callers can tell "no
                         // connection" from "the server answered with an error".
-                        var generalAnswer = new TAnswer {OperationStatus = (int)StatusCode.NoConnection};
-                        return generalAnswer;
+                        return new TAnswer {OperationStatus = (int)StatusCode.NoConnection};
                     }
 
                     //something like 404 web response status
-                    var errorAnswer = new TAnswer { OperationStatus = (int)StatusCode.ServerError };
-                    return errorAnswer;
+                    return new TAnswer { OperationStatus = (int)StatusCode.ServerError };
 
                 case SocketException socketException:
                     // Mono's HttpClient reports a refused or failed connection this way, without a
@@ -241,9 +239,7 @@ namespace UtilsLib.ApiWorks.ServerInterface
 
             // Anything not matched above is reported as a generic ServerError.
             Logger.WriteLine($"Error: {ex.Message} :: Server error");
-            var answer = new TAnswer { OperationStatus = (int)StatusCode.ServerError };
-
-            return answer;
+            return new TAnswer { OperationStatus = (int)StatusCode.ServerError };
         }
 
         #region OAuthServer methods

@@ -80,8 +80,7 @@ namespace UtilsLib.ApiWorks.ServerInterface {
                     throw new NotSupportedException();
             }
 
-            var responseString = await response.Content.ReadAsStringAsync().ConfigureAwait( false );
-            return responseString;
+            return await response.Content.ReadAsStringAsync().ConfigureAwait( false );
         }
     }
 }
